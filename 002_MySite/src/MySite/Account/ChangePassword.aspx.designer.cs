@@ -1,0 +1,7 @@
+namespace Skyhook.TransactionControl.Account
+{
+    public partial class ChangePassword
+    {
+        protected global::System.Web.UI.WebControls.ChangePassword ChangeUserPassword;
+    }
+}
