@@ -54,9 +54,9 @@ namespace Skyhook.TransactionControl.Objects
             // This must be called prior to 
             // the Commit() command.
             SqlConnection connection = DataAccess.GetConnection();
-            connection.Close();
 
             transaction.Commit();
+            connection.Close();
 
             // Removes all static variables off Session.
             RemoveSessionVariables();

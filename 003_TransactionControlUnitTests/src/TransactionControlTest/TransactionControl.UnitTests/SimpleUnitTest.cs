@@ -20,6 +20,10 @@ namespace TransactionControl.UnitTests
             ExampleObject2.DoWork("2");
             ExampleObject3.DoWork("3");
             TransactionManager.Commit();
+
+            Assert.AreEqual("Eastern - 1", TestHelper.ReadRegion(1));
+            Assert.AreEqual("Western - 2", TestHelper.ReadRegion(2));
+            Assert.AreEqual("Northern - 3", TestHelper.ReadRegion(3));
         }
 
         [TestMethod]
@@ -40,6 +44,19 @@ namespace TransactionControl.UnitTests
             ExampleObject1.DoWork("7");
             ExampleObject2.DoWork("8");
             ExampleObject3.DoWork("9");
+        }
+
+        /// <summary>
+        /// An explicit rollback leaves the row as it was.
+        /// </summary>
+        [TestMethod]
+        public void TestTransactionRollback()
+        {
+            string before = TestHelper.ReadRegion(1);
+            ExampleObject1.DoWork("10");
+            TransactionManager.Rollback();
+
+            Assert.AreEqual(before, TestHelper.ReadRegion(1));
         }
 
         /// <summary>
