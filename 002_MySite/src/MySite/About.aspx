@@ -1,0 +1,4 @@
+<%@ Page Title="About" Language="C#" MasterPageFile="~/Site.Master" Inherits="Skyhook.TransactionControl.About" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+    <h2>About</h2>
+</asp:Content>
