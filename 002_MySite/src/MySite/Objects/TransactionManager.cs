@@ -44,6 +44,14 @@ namespace Skyhook.TransactionControl.Objects
         {
             CommittableTransaction transaction = TransactionManager.Get();
             transaction.Rollback();
+            transaction.Dispose();
+
+            // Close the connection that the work opened, if any.
+            SqlConnection connection = HttpContext.Current != null && HttpContext.Current.Session != null
+                ? (SqlConnection)HttpContext.Current.Session["SqlConnection"]
+                : SqlConnectionLocal.Connection;
+            if (connection != null)
+                connection.Close();
 
             RemoveSessionVariables();
         }
@@ -56,6 +64,7 @@ namespace Skyhook.TransactionControl.Objects
             SqlConnection connection = DataAccess.GetConnection();
 
             transaction.Commit();
+            transaction.Dispose();
             connection.Close();
 
             // Removes all static variables off Session.

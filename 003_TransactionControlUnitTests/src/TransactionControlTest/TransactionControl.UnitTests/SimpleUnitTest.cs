@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Skyhook.TransactionControl.Objects;
 
@@ -47,15 +49,18 @@ namespace TransactionControl.UnitTests
         }
 
         /// <summary>
-        /// An explicit rollback leaves the row as it was.
+        /// An explicit rollback leaves the row as it was
+        /// and closes the connection that the work opened.
         /// </summary>
         [TestMethod]
         public void TestTransactionRollback()
         {
             string before = TestHelper.ReadRegion(1);
             ExampleObject1.DoWork("10");
+            SqlConnection connection = DataAccess.GetConnection();
             TransactionManager.Rollback();
 
+            Assert.AreEqual(ConnectionState.Closed, connection.State);
             Assert.AreEqual(before, TestHelper.ReadRegion(1));
         }
 
